@@ -1,0 +1,27 @@
+using LtfsMgmtLib.Base;
+
+namespace LtfsAtMntSvc
+{
+    public class CLtfsAutoMountServiceLogger : CLogger
+    {
+	public CLtfsAutoMountServiceLogger() : base()
+	{
+	}
+
+	public CLtfsAutoMountServiceLogger(EMessageLevel eLogLevel) : base(eLogLevel)
+	{
+	}	
+
+        //-- LtfsMgmtLib.Base.CLogger Member
+
+        public override bool GetComponentUniqueRegistryName(out string strKeyName, out string strValueName)
+        {
+            // This always succeeds. It names the registry key and value that this component's log
+            // settings are kept under.
+            var flgResult = true;
+            strKeyName = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\LtfsMgr\Log";
+            strValueName = "LogAtMntSvc";
+            return flgResult;
+        }
+    }//end class: CLtfsAutoMountServiceLogger
+}//end namespace: LtfsAtMntSvc
