@@ -1,6 +1,4 @@
 using LtfsMgmtLib.Base;
-using LtfsMgmtLib.Messages;
-using LtfsMgmtLib.ResultMessages;
 using System;
 using System.Runtime.InteropServices;
 
