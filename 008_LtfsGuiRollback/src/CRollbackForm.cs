@@ -35,7 +35,7 @@ namespace LtfsGuiRollback {
 				roRequestResult.ThrowIfError();
 				CWaitFormState roWaitFormState = GetWaitFormState();
 				switch( roRequestResult.Progress ) {
-					case CMgmtRequest.EProgress.Complete: {
+					case CMgmtRequest.EProgress.DONE: {
 						// Passing true makes ShowModalWaitForm in On_OKButton_Click return true,
 						// which shows the completion form.
 						CloseWaitForm( true );
@@ -64,7 +64,7 @@ namespace LtfsGuiRollback {
 				roRequestResult.ThrowIfError();
 				CWaitFormState roWaitFormState = GetWaitFormState();
 				switch( roRequestResult.Progress ) {
-					case CMgmtRequest.EProgress.Complete: {
+					case CMgmtRequest.EProgress.DONE: {
 						CloseWaitForm( true );
 						break;
 					}
@@ -82,7 +82,7 @@ namespace LtfsGuiRollback {
 
 
 		/// <summary>
-		/// Runs for each progress report of the prepare request. On Complete it refills the grid
+		/// Runs for each progress report of the prepare request. On DONE it refills the grid
 		/// with the restore points found.
 		/// </summary>
 		protected void On_PrepareRollabackRequest_Progress( CMgmtRequest roRequestResult ) {
@@ -91,7 +91,7 @@ namespace LtfsGuiRollback {
 				CPrepareRollbackRequest roConcreteRequestResult = (CPrepareRollbackRequest)roRequestResult;
 				CWaitFormState roWaitformState = GetWaitFormState();
 				switch( roRequestResult.Progress ) {
-					case CMgmtRequest.EProgress.Complete: {
+					case CMgmtRequest.EProgress.DONE: {
 						// Clear the list first so old rows are never mixed with the new list.
 						m_roRollbackPointBindingSource.Clear();
 						if( roConcreteRequestResult.RollbackPointList.Count < 1 ) {

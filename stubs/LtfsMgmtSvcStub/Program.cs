@@ -29,6 +29,11 @@ namespace LtfsMgmtSvcStub
         Serve();
         return 0;
       }
+      if ("set-value" == strVerb && args.Length == 4) {
+        int nValue;
+        Microsoft.Win32.Registry.SetValue(args[1], args[2], int.TryParse(args[3], out nValue) ? (object)nValue : args[3]);
+        return 0;
+      }
       lock (sm_roLock) {
         List<CSimDrive> roDrives = CSimDrive.LoadAll();
         if ("add-drive" == strVerb && args.Length >= 2) {
@@ -50,7 +55,7 @@ namespace LtfsMgmtSvcStub
           roSim.Remove(false);
         }
         else {
-          Console.Error.WriteLine("usage: LtfsMgmtSvcStub.exe [serve] | add-drive <h.b.t.l> [letter] | insert <h.b.t.l> <serial> <generations> | insert-cleaning <h.b.t.l> | remove <h.b.t.l>");
+          Console.Error.WriteLine("usage: LtfsMgmtSvcStub.exe [serve] | add-drive <h.b.t.l> [letter] | insert <h.b.t.l> <serial> <generations> | insert-cleaning <h.b.t.l> | remove <h.b.t.l> | set-value <HKEY_LOCAL_MACHINE\\key> <name> <value>");
           return 2;
         }
         roSim.Save();

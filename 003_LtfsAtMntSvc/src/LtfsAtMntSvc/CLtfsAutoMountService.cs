@@ -115,7 +115,7 @@ namespace LtfsAtMntSvc
                 roGetDevicesReq.LogLevel = EMessageLevel.DEBUG;
                 var roAR = (CMgmtAsyncResult)roReq.PostRequest(roGetDevicesReq, null, null, false);
                 CMgmtRequest.EProgress eProgress;
-                // The request reports progress in steps, so each step is awaited until Finished.
+                // The request reports progress in steps, so each step is awaited until DONE.
                 // The timeout is reread and applies to each wait, not to the whole request. The
                 // default is 30 s.
                 do
@@ -126,7 +126,7 @@ namespace LtfsAtMntSvc
                     roAR.RequestState.RequestResult.ThrowIfError();
                     eProgress = roAR.RequestState.RequestResult.Progress;
                 }
-                while (eProgress != CMgmtRequest.EProgress.Finished);
+                while (eProgress != CMgmtRequest.EProgress.DONE);
 
                 // The finished result is the request object itself, now carrying DeviceList.
                 roGetDevicesReq = (CGetDeviceListRequest)roAR.RequestState.RequestResult;
@@ -177,7 +177,7 @@ namespace LtfsAtMntSvc
                     roAR.RequestState.RequestResult.ThrowIfError();
                     eProgress = roAR.RequestState.RequestResult.Progress;
                 }
-                while (eProgress != CMgmtRequest.EProgress.Finished);
+                while (eProgress != CMgmtRequest.EProgress.DONE);
                 Logger.LogMessage(LtfsMgmtRes.Properties.MessageResources.LTFS60005I, string.Format("Loaded medium {0}", strDriveLetter));
             }
             catch (Exception roExc)
@@ -411,9 +411,9 @@ namespace LtfsAtMntSvc
 
                             var roCurDevInf = m_roCurrDeviceMap[strKey];
                             Logger.Trace_Debug("roCurDevInf={0}", roCurDevInf.ToString());
-                            // Only drives with an assigned letter and DriveState Tape are
+                            // Only drives with an assigned letter and DriveState TAPE_LOADED are
                             // considered.
-                            if (roCurDevInf.IsDriveLetterAssigned && roCurDevInf.DriveState == EDriveState.Tape)
+                            if (roCurDevInf.IsDriveLetterAssigned && roCurDevInf.DriveState == EDriveState.TAPE_LOADED)
                             {
                                 EMediaState curMediaState = roCurDevInf.MediaState;
                                 EMediaState prvMediaState = GetPreviousMediaState(strKey);
