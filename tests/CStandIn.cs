@@ -28,7 +28,7 @@ namespace Tests
         roProbe.Start();
         int nPort = ((IPEndPoint)roProbe.LocalEndpoint).Port;
         roProbe.Stop();
-        Registry.SetValue(InternalResources.REGKEY_LTFS_Management, InternalResources.REGVAL_ServerPort, nPort);
+        SetValue(InternalResources.REGKEY_LTFS_Management, InternalResources.REGVAL_ServerPort, nPort);
         new Thread(() => Program.Main(new[] { "serve" })) { IsBackground = true }.Start();
         Thread.Sleep(500);
         sm_flgStarted = true;
@@ -39,6 +39,15 @@ namespace Tests
       CSimDrive roDrive = CSimDrive.LoadAll()[0];
       roDrive.Mounted = flgMounted;
       roDrive.Save();
+    }
+
+    /// <summary>Sets a value under HKEY_LOCAL_MACHINE so that the programs that the test starts see it at once.</summary>
+    public static void SetValue(string strKeyName, string strValueName, object roValue)
+    {
+      using (RegistryKey roKey = Registry.LocalMachine.CreateSubKey(strKeyName.Substring(Registry.LocalMachine.Name.Length + 1))) {
+        roKey.SetValue(strValueName, roValue);
+        roKey.Flush();
+      }
     }
   }
 }

@@ -139,6 +139,8 @@ namespace LtfsMgmtSvcStub
         roKey.SetValue("current_generation", CurrentGeneration);
         roKey.SetValue("format_options", FormatOptions);
         roKey.SetValue("generations", Generations.ToArray(), RegistryValueKind.MultiString);
+        // Written through at once: Mono keeps registry writes in memory for a while otherwise.
+        roKey.Flush();
       }
     }
 

@@ -41,6 +41,7 @@ namespace LtfsMgmtSvcStub
           roDrive.Save();
           using (var roTable = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(CSimDrive.DeviceTableKey)) {
             roTable.SetValue("NumOfDevices", roDrives.Count + 1);
+            roTable.Flush();
           }
           return 0;
         }
