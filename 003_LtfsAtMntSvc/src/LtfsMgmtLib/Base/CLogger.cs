@@ -58,7 +58,7 @@ namespace LtfsMgmtLib.Base
     }
 
     /// <summary>Writes one line at the specified level, if the configured level lets it through.</summary>
-    public void Write(EMessageLevel eLevel, string strMsg)
+    private void Write(EMessageLevel eLevel, string strMsg)
     {
       string strKey, strValue;
       if (!GetComponentUniqueRegistryName(out strKey, out strValue)) {
