@@ -28,7 +28,9 @@ namespace Tests
       roService.StartDebug(new string[0]);
       Thread.Sleep(600);
       LtfsMgmtSvcStub.Program.Main(new[] { "insert", "0.0.1.0", "VOL001", "2" });
-      Thread.Sleep(1500);
+      for (int i = 0; i < 100 && CSimDrive.LoadAll()[0].DriveState != EDriveState.ONLINE; i++) {
+        Thread.Sleep(100);
+      }
       Assert.Equal(EDriveState.ONLINE, CSimDrive.LoadAll()[0].DriveState);
       Thread.Sleep(600);
       roService.StopDebug();
