@@ -50,9 +50,10 @@ namespace Tests
     [InlineData("10MB", "10", "MiB")]
     [InlineData("2g", "2", "giB")]
     [InlineData("1.5GB", "1.5GB", "")]
-    public void ToInternalOptionSplitsTheSizeFilter(string strFilter, string strNumber, string strUnit)
+    [InlineData("10", "10", "B", "  ")]
+    public void ToInternalOptionSplitsTheSizeFilter(string strFilter, string strNumber, string strUnit, string strSerial = "")
     {
-      var roOpt = CLtfsFormatOption.ToInternalOption(new CLtfsFormatOption { SizeFilter = strFilter });
+      var roOpt = CLtfsFormatOption.ToInternalOption(new CLtfsFormatOption { SizeFilter = strFilter, TapeSerialNumber = strSerial });
       Assert.Equal(strNumber, roOpt.SizeFilter);
       Assert.Equal(strUnit, roOpt.SizeFilterUnit);
       Assert.Equal(strUnit != "", roOpt.IsValid);

@@ -61,13 +61,13 @@ namespace LtfsMgmtLib.Requests
     public bool DisableCompression;
 
     /// <summary>
-    /// Whether the serial number is empty or six capitals and digits, and the size filter is empty
-    /// or a number with its unit.
+    /// Whether the serial number is empty, spaces (a blank serial) or six capitals and digits, and
+    /// the size filter is empty or a number with its unit.
     /// </summary>
     public bool IsValid
     {
       get {
-        bool flgSerial = string.IsNullOrEmpty(TapeSerialNumber) || System.Text.RegularExpressions.Regex.IsMatch(TapeSerialNumber, "^[A-Z0-9]{6}$");
+        bool flgSerial = string.IsNullOrEmpty(TapeSerialNumber?.Trim(' ')) || System.Text.RegularExpressions.Regex.IsMatch(TapeSerialNumber, "^[A-Z0-9]{6}$");
         bool flgSize = string.IsNullOrEmpty(SizeFilter)
           || (System.Text.RegularExpressions.Regex.IsMatch(SizeFilter, "^[0-9]{1,10}$")
               && System.Text.RegularExpressions.Regex.IsMatch(SizeFilterUnit ?? "", "^([KMG]i)?B$", System.Text.RegularExpressions.RegexOptions.IgnoreCase));
