@@ -40,6 +40,24 @@ namespace Tests
       Assert.Contains("LTFS60221I", strText);
     }
 
+    [Fact]
+    public void ServiceLeavesACleaningCartridgeThatTheLastPollSawAlone()
+    {
+      CStandIn.Reset(0, false);
+      LtfsMgmtSvcStub.Program.Main(new[] { "insert-cleaning", "0.0.1.0" });
+      Registry.SetValue(InternalResources.REGKEY_LtfsAtMntSvc_Parameters, InternalResources.REGVAL_DelayOnServiceStart, "00:00:00");
+      Registry.SetValue(InternalResources.REGKEY_LtfsAtMntSvc_Parameters, InternalResources.REGVAL_MediaInsertionCheckInterval, "01:00:00");
+      var roService = new CLtfsAutoMountService();
+      roService.StartDebug(new string[0]);
+      const BindingFlags PRIVATE = BindingFlags.NonPublic | BindingFlags.Instance;
+      var roLastPoll = new Dictionary<string, CLtfsDeviceInfo> { { "0.0.1.0", CSimDrive.LoadAll()[0].ToDeviceInfo() } };
+      typeof(CLtfsAutoMountService).GetField("m_roCurrDeviceMap", PRIVATE).SetValue(roService, roLastPoll);
+      typeof(CLtfsAutoMountService).GetMethod("On_Timer_Elapsed", PRIVATE).Invoke(roService, new object[] { null, null });
+      Thread.Sleep(500);
+      roService.StopDebug();
+      Assert.Equal("cleaning", CSimDrive.LoadAll()[0].Medium);
+    }
+
     [Theory]
     [InlineData(false, "E", 1, "E", 1, EMediaState.NoCartridge)]   // a new drive
     [InlineData(true, "", 1, "E", 1, EMediaState.NoCartridge)]     // no letter before

@@ -420,14 +420,14 @@ namespace LtfsAtMntSvc
                                 if (curMediaState != prvMediaState) { Logger.LogMessage(LtfsMgmtRes.Properties.MessageResources.LTFS60017I, prvMediaState.ToString(), curMediaState.ToString()); }
 
                                 Boolean flgMount = false;
-                                // A cleaning cartridge is queued for mounting on every tick that
-                                // reports it, not only on change. Loaded is mounted only after
+                                // A cleaning cartridge is queued for mounting only on the tick
+                                // that first reports it. Loaded is mounted only after
                                 // NoCartridge, Ejected or Unknown. Every other state is never
                                 // mounted.
                                 switch (curMediaState)
                                 {
                                     case EMediaState.CleaningCartridge:
-                                        flgMount = true;        //-- When LTFS3.0 cleaning tape is inserted, state changes from NoCartridge to CleaningCartridge.
+                                        flgMount = (prvMediaState != EMediaState.CleaningCartridge);        //-- When LTFS3.0 cleaning tape is inserted, state changes from NoCartridge to CleaningCartridge.
                                         break;
 
                                     case EMediaState.Loaded:    //-- When LTFS3.0 dataCartridge is inserted, state changes NoCartridge->CleaningCartridge->Loaded or NoCartridge->Unknown->Loaded.
@@ -462,15 +462,16 @@ namespace LtfsAtMntSvc
             }
             finally
             {
-                // The lock is released before rearming. The interval is reread each tick, so
-                // registry changes take effect without a restart.
-                if (flgLocked) { Monitor.Exit(this); }
-
+                // The timer is rearmed before the lock is released, so a stop cannot dispose it in
+                // between. The interval is reread each tick, so registry changes take effect
+                // without a restart.
                 if (!m_isStopped)
                 {
                     m_roTimer.Interval = roRefreshInterval.TotalMilliseconds;
                     m_roTimer.Start();
                 }
+
+                if (flgLocked) { Monitor.Exit(this); }
             }
             Logger.Trace_ExitFunction();
             return;
