@@ -122,7 +122,7 @@ namespace LtfsCmdLib
         public bool HandleArg_DriveLetterOnly(string strOpt, IEnumerable<string> astrVal)
         {
             if (astrVal.Count() == 1 && Regex.IsMatch(astrVal.First(), "^[A-Za-z]:?$")) {
-                m_strDriveLetter = astrVal.First().Substring(0, 1).ToUpper();
+                m_strDriveLetter = astrVal.First().Substring(0, 1).ToUpperInvariant();
                 return true;
             }
             ArgErrMsgs.Add(string.Format(MessageResources.LTFS60240E, MakeArg(strOpt, astrVal).Trim()));

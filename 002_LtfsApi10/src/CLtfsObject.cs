@@ -974,7 +974,7 @@ namespace LtfsApi10
           throw new CConfigurationException(string.Format(LtfsMgmtRes.Properties.MessageResources.LTFS60244E, strDriveAddress));
         }
 
-        if (Environment.GetLogicalDrives().Contains(string.Format("{0}:\\", strDriveLetter.ToUpper()))) {
+        if (Environment.GetLogicalDrives().Contains(string.Format("{0}:\\", strDriveLetter.ToUpperInvariant()))) {
           throw new CConfigurationException(string.Format(LtfsMgmtRes.Properties.MessageResources.LTFS60243E, strDriveLetter));
         }
 

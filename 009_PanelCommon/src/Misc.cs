@@ -46,16 +46,18 @@ namespace PanelCommon
                                                   Int32 nSize, 
                                                   IntPtr Arguments);
         private const UInt32	FORMAT_MESSAGE_FROM_SYSTEM = (UInt32)0x00001000;
+        private const UInt32	FORMAT_MESSAGE_IGNORE_INSERTS = (UInt32)0x00000200;
 
         /// <summary>
         /// Looks up the system text for a Windows error code in the default language. Longer texts
         /// are cut to the 255-character buffer. An unknown code leaves the buffer empty, so the
-        /// result is "". The text usually ends with a line break.
+        /// result is "". Insert placeholders such as %1 stay as they are. The text usually ends
+        /// with a line break.
         /// </summary>
         public static string GetErrorMessage(UInt32 errCode)
         {
             StringBuilder buf = new StringBuilder(255);
-            FormatMessage(FORMAT_MESSAGE_FROM_SYSTEM, 
+            FormatMessage(FORMAT_MESSAGE_FROM_SYSTEM | FORMAT_MESSAGE_IGNORE_INSERTS, 
                           IntPtr.Zero, 
                           errCode, 
                           0, 
@@ -73,7 +75,7 @@ namespace PanelCommon
         /// <returns>panel mutex name</returns>
         public static string GetPanelMutexName(string drive_letter)
         {
-            return string.Format(panel_mutex_name, drive_letter.ToUpper());
+            return string.Format(panel_mutex_name, drive_letter.ToUpperInvariant());
         }
 
         /// <summary>
@@ -83,7 +85,7 @@ namespace PanelCommon
         /// <returns>properties mutex name</returns>
         public static string GetPropertiesMutexName(string drive_letter)
         {
-            return string.Format(properties_mutex_name, drive_letter.ToUpper());
+            return string.Format(properties_mutex_name, drive_letter.ToUpperInvariant());
         }
 
         /// <summary>
@@ -93,7 +95,7 @@ namespace PanelCommon
         /// <returns>eject mutex name</returns>
         public static string GetEjectMutexName(string drive_letter)
         {
-            return string.Format(eject_mutex_name, drive_letter.ToUpper());
+            return string.Format(eject_mutex_name, drive_letter.ToUpperInvariant());
         }
     }
 }

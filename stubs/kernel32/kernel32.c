@@ -28,8 +28,9 @@ void GetLocalTime(SYSTEMTIME *time)
     time->wMilliseconds = now.tv_usec / 1000;
 }
 
-/* Only FORMAT_MESSAGE_FROM_SYSTEM: the text of the error code, ending with a line break. An unknown
- * code leaves the buffer empty and returns 0. */
+/* FORMAT_MESSAGE_FROM_SYSTEM, with or without FORMAT_MESSAGE_IGNORE_INSERTS (the C library's texts
+ * have no inserts): the text of the error code, ending with a line break. An unknown code leaves
+ * the buffer empty and returns 0. */
 uint32_t FormatMessage(uint32_t flags, void *source, uint32_t id, uint32_t language, char *buffer, int32_t size, void *arguments)
 {
     char text[256];
