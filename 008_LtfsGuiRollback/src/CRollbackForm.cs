@@ -85,7 +85,7 @@ namespace LtfsGuiRollback {
 		/// Runs for each progress report of the prepare request. On DONE it refills the grid
 		/// with the restore points found.
 		/// </summary>
-		protected void On_PrepareRollabackRequest_Progress( CMgmtRequest roRequestResult ) {
+		protected void On_PrepareRollbackRequest_Progress( CMgmtRequest roRequestResult ) {
 			try {
 				roRequestResult.ThrowIfError();
 				CPrepareRollbackRequest roConcreteRequestResult = (CPrepareRollbackRequest)roRequestResult;
@@ -138,7 +138,7 @@ namespace LtfsGuiRollback {
 					} else {
 						var roRequest = new CPrepareRollbackRequest();
 						roRequest.DriveLetter = m_strDriveLetter;
-						PostRequest( roRequest, On_PrepareRollabackRequest_Progress );
+						PostRequest( roRequest, On_PrepareRollbackRequest_Progress );
 						// The result of the wait form decides whether the dialog stays open. A
 						// failed prepare returns false and closes it.
 						flgOK = ShowModalWaitForm( new CWaitFormState( StringResources.formWait_Rollback_Retrieving_Titile, StringResources.formWait_Rollback_Retrieving_Text ) );

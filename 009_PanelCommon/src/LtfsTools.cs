@@ -60,7 +60,7 @@ namespace PanelCommon
                 proc.StartInfo.FileName = path;
                 // The log level switch, if any, already ends with a space, so it can be prefixed
                 // to the caller's options directly.
-                proc.StartInfo.Arguments = SetLogLevel() + option;
+                proc.StartInfo.Arguments = GetLogLevelOption() + option;
 
                 LogReport.Send(LogReport.D_CALL_LTFS_MGMTTOOL,
                                string.Format(Properties.Resources.LtfsTools_Kick,
@@ -110,9 +110,9 @@ namespace PanelCommon
                     list.Add(buf);
                 }
             }
-            catch (Exception esp)
+            catch (Exception e)
             {
-                message = esp.Message;
+                message = e.Message;
                 LogReport.Send(LogReport.D_LTFS_MGMTTOOL_FAILED,
                                message);
                 return false;
@@ -167,7 +167,7 @@ namespace PanelCommon
                 // UseShellExecute keeps its default of true here, so the hidden window style takes
                 // effect and no output can be redirected.
                 proc.StartInfo.FileName = path;
-                proc.StartInfo.Arguments = SetLogLevel() + option;
+                proc.StartInfo.Arguments = GetLogLevelOption() + option;
                 proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 LogReport.Send(LogReport.D_CALL_LTFS_MGMTTOOL,
                                string.Format(Properties.Resources.LtfsTools_Kick,
@@ -202,9 +202,9 @@ namespace PanelCommon
                     return false;
                 }
             }
-            catch (Exception esp)
+            catch (Exception e)
             {
-                message = esp.Message;
+                message = e.Message;
                 LogReport.Send(LogReport.D_LTFS_MGMTTOOL_FAILED2,
                                message);
                 return false;
@@ -257,7 +257,7 @@ namespace PanelCommon
                 proc.StartInfo.UseShellExecute = false;
                 proc.StartInfo.RedirectStandardOutput = true;
                 proc.StartInfo.FileName = path;
-                proc.StartInfo.Arguments = SetLogLevel() + option;
+                proc.StartInfo.Arguments = GetLogLevelOption() + option;
                 LogReport.Send(LogReport.D_CALL_LTFS_MGMTTOOL,
                                string.Format(Properties.Resources.LtfsTools_Kick,
                                              path,
@@ -323,9 +323,9 @@ namespace PanelCommon
                                message);
                 return false;
             }
-            catch (Exception esp)
+            catch (Exception e)
             {
-                message = esp.Message;
+                message = e.Message;
                 LogReport.Send(LogReport.D_LTFS_MGMTTOOL_FAILED3,
                                message);
                 return false;
@@ -386,25 +386,25 @@ namespace PanelCommon
         /// Returns "--quiet " or "--trace " with a trailing space, or an empty string when the
         /// registry value can't be read or matches neither level.
         /// </summary>
-        private string SetLogLevel()
+        private string GetLogLevelOption()
         {
-            string level_logfile = "";
+            string log_level_option = "";
             int log_level;
             if (RegistryAccess.GetMaxLogLevel(out log_level))
             {
                 switch (log_level)
                 {
                     case LogReport.QUIET:
-                        level_logfile = "--quiet ";
+                        log_level_option = "--quiet ";
                         break;
                     case LogReport.TRACE:
-                        level_logfile = "--trace ";
+                        log_level_option = "--trace ";
                         break;
                     default:
                         break;
                 }
             }
-            return level_logfile;
+            return log_level_option;
         }
     }
 }
