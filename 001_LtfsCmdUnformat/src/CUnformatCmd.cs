@@ -65,8 +65,7 @@ namespace LtfsCmdUnformat
 				return nRet;
 			}
 			Console.WriteLine(Properties.StringResources.formComplete_Unformat_Label1);
-			// Results is cast to object[], so it must hold an array for the listing to print.
-			foreach (object o in (object[])OperationResult.Results)
+			foreach (object o in OperationResult.Results)
 			{
 				Console.WriteLine(o.ToString());
 			}

@@ -30,7 +30,7 @@ namespace LtfsApi10
 			DriveLetter = "";
 			DriveSerial = "";
 			// Unknown until a device record fills it.
-			DriveState = (EDriveState.Unknown).ToString();
+			DriveState = EDriveState.Unknown.ToString();
 			VolumeSerial = "";
 			VolumeName = "";
 			VolumeUuid = "";

@@ -225,15 +225,15 @@ namespace LtfsApi10
     /// <summary>Judges if specified method is available at specified state. If not, throws exception.</summary>
     /// <param name="eMethod">method name</param>
     /// <param name="roDevInf">drive info instance</param>
-    /// <param name="flgThrowIfNotAvaialble">
+    /// <param name="flgThrowIfNotAvailable">
     /// If <c>TRUE</c> and the method is not available at the drive state of <c>DeviceInfo</c>,
     /// throws exception. Otherwise, simply returns <c>FALSE</c>.
     /// </param>
-    /// <returns><c>TRUE</c> if available, otherwise <c>FALSE</c>. If the method <c>flgThrowIfNotAvaialble</c> argument is <c>TRUE</c> and the method is not available, never returns.</returns>
+    /// <returns><c>TRUE</c> if available, otherwise <c>FALSE</c>. If the method <c>flgThrowIfNotAvailable</c> argument is <c>TRUE</c> and the method is not available, never returns.</returns>
     /// <exception cref="CInvalidMediumStatusException">Thrown if not available.</exception>
-    internal bool IsMethodAvailable(EMethodCode eMethod, CLtfsDeviceInfo roDevInf, bool flgThrowIfNotAvaialble=true)
+    internal bool IsMethodAvailable(EMethodCode eMethod, CLtfsDeviceInfo roDevInf, bool flgThrowIfNotAvailable=true)
     {
-      Logger.Trace_EnterFunction("method={0},DL={1},flg={2}", eMethod.ToString(), roDevInf.DriveLetter, flgThrowIfNotAvaialble);
+      Logger.Trace_EnterFunction("method={0},DL={1},flg={2}", eMethod.ToString(), roDevInf.DriveLetter, flgThrowIfNotAvailable);
       bool flgRet = false;
 
       bool flgRollbackPending = m_roRollbackPendingDrives.Contains(roDevInf.DriveLetter);
@@ -267,7 +267,7 @@ namespace LtfsApi10
           break;
       }
 
-      if (flgThrowIfNotAvaialble && !flgRet) {
+      if (flgThrowIfNotAvailable && !flgRet) {
         throw CInvalidMediumStatusException.Create(roDevInf, eMethod.ToString(), 1);
       }
 
@@ -340,8 +340,7 @@ namespace LtfsApi10
     internal static int GetLtfsMsgCode(string strMsg)
     {
       string strSuffix;
-      int nCode = GetLtfsMsgCode(strMsg, out strSuffix);
-      return nCode;
+      return GetLtfsMsgCode(strMsg, out strSuffix);
     }
 
     /// <summary>Gets defined LTFS message code from the Exception object</summary>
@@ -386,7 +385,7 @@ namespace LtfsApi10
       CMgmtRequest.EProgress eProgress;
       do {
         try {
-          TimeSpan toTimeout = (TimeSpan)((Dictionary<string, object>)CMisc.GetRegistryValues(sm_roDefRegValMap, LtfsMgmtLib.Properties.InternalResources.REGKEY_LTFS_Management))[LtfsMgmtLib.Properties.InternalResources.REGVAL_RequesterReceiveTimeout];
+          TimeSpan toTimeout = (TimeSpan)CMisc.GetRegistryValues(sm_roDefRegValMap, LtfsMgmtLib.Properties.InternalResources.REGKEY_LTFS_Management)[LtfsMgmtLib.Properties.InternalResources.REGVAL_RequesterReceiveTimeout];
           Logger.Trace_Debug("Waiting for AsyncResult, timeout={0}", toTimeout.ToString());
           bool isTimeout = !roMgmtAsyncResult.AsyncWaitHandle.WaitOne(toTimeout);
           Logger.Trace_Debug("Received AsyncResult");
@@ -547,7 +546,7 @@ namespace LtfsApi10
         IsMethodAvailable(EMethodCode.CancelRollback, roDevInf);
         CCancelRollbackRequest roReq = new CCancelRollbackRequest();
         roReq.DriveLetter = strDriveLetter;
-        CCancelRollbackRequest roReqRecvd = (CCancelRollbackRequest)SendMgmtRequest(roReq);
+        SendMgmtRequest(roReq);
         m_roRollbackPendingDrives.Remove(strDriveLetter);
         m_roOperationResult.Set(EMethodCode.CancelRollback, "");
       }
@@ -779,7 +778,7 @@ namespace LtfsApi10
         roReq.DriveLetter = strDriveLetter;
         roReq.Generation = nGeneration;
         roReq.EraseRecentGenerations = flgEraseRecentGenerations;
-        CPerformRollbackRequest roReqRecvd = (CPerformRollbackRequest)SendMgmtRequest(roReq);
+        SendMgmtRequest(roReq);
 
         m_roOperationResult.Set(EMethodCode.PerformRollback, "");
 
@@ -821,8 +820,8 @@ namespace LtfsApi10
 
         m_roRollbackPointList = new List<CLtfsRollbackPoint>();
         foreach (CRollbackPoint roRollbackPoint in roReqRecvd.RollbackPointList) {
-          CLtfsRollbackPoint o2iRollbackPoint = new CLtfsRollbackPoint(roRollbackPoint);
-          m_roRollbackPointList.Add(o2iRollbackPoint);
+          CLtfsRollbackPoint roLtfsRollbackPoint = new CLtfsRollbackPoint(roRollbackPoint);
+          m_roRollbackPointList.Add(roLtfsRollbackPoint);
         }
 
         m_roOperationResult.Set(EMethodCode.PrepareRollback, "");

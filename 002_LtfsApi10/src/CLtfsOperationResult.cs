@@ -59,7 +59,7 @@ namespace LtfsApi10
 			for(int iIndex = 0; iIndex < iCount; iIndex++)
 			{
 				// Each element is stored as its string form; a null element throws here.
-				Results[iIndex] = (roResults.ElementAt(iIndex)).ToString();
+				Results[iIndex] = roResults.ElementAt(iIndex).ToString();
 			}
 
 			if (strTimeStamp == null)

@@ -49,8 +49,7 @@ namespace LtfsCmdCheck
             else
                 Console.WriteLine(StringResources.formCheck_Status_Fail);
 
-            // Results is cast to an object array, so a result of another type throws here.
-            foreach (var result in (object[]) OperationResult.Results)
+            foreach (var result in OperationResult.Results)
                 Console.WriteLine(result.ToString());
 
             return ret;

@@ -191,9 +191,7 @@ namespace LtfsCmdFormat
             if (nRet == 0)
             {
                 Console.WriteLine(StringResources.formComplete_Format_Label1);
-                // Results are cast to an object array, so Format must have filled them in whenever
-                // it returns zero.
-                foreach (object roResult in (object[])OperationResult.Results)
+                foreach (object roResult in OperationResult.Results)
                 {
                     Console.WriteLine(roResult.ToString());
                 }

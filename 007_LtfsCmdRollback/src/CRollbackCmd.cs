@@ -16,7 +16,7 @@ namespace LtfsCmdRollback
         /// </summary>
         protected int m_nRollbackGeneration = -1;
         protected bool m_flgListOnly = false;
-        protected bool m_flgErageRecentGenerations = false;
+        protected bool m_flgEraseRecentGenerations = false;
 
         //--------------------------------------------------------------------------
 
@@ -61,7 +61,7 @@ namespace LtfsCmdRollback
                     string strArg = MakeArg(strOpt, astrVal);
                     ArgErrMsgs.Add(string.Format(MessageResources.LTFS60240E, strArg.Trim()));
                 } else {
-                    m_flgErageRecentGenerations = true;
+                    m_flgEraseRecentGenerations = true;
                     flgSuccess   = true;
                 }
             }
@@ -77,9 +77,9 @@ namespace LtfsCmdRollback
             // Accepts exactly one all-digit value, and only when -L has not already been seen.
             // Digits alone can still exceed Int32, so the conversion below may throw.
             if (((astrVal.Count() == 1) && (!m_flgListOnly) &&
-                 (Regex.IsMatch(astrVal.ElementAt<string>(0), "^[0-9]+$")))) {
+                 (Regex.IsMatch(astrVal.ElementAt(0), "^[0-9]+$")))) {
                 try {
-                    m_nRollbackGeneration = Convert.ToInt32(astrVal.ElementAt<string>(0));
+                    m_nRollbackGeneration = Convert.ToInt32(astrVal.ElementAt(0));
                     flgSuccess   = true;
                 } catch ( Exception ) {
                     // A failed conversion leaves the generation at -1, which -L and -E treat as
@@ -150,7 +150,7 @@ namespace LtfsCmdRollback
             // A rollback must be prepared before it can be performed; a nonzero result skips the
             // rollback and becomes the exit code.
             if ((nRet = PrepareRollback(m_strDriveLetter)) == 0) {
-                nRet = PerformRollback(m_strDriveLetter, m_nRollbackGeneration, m_flgErageRecentGenerations);
+                nRet = PerformRollback(m_strDriveLetter, m_nRollbackGeneration, m_flgEraseRecentGenerations);
             }
 
             return nRet;

@@ -45,8 +45,8 @@ namespace PanelCommon
                                                   StringBuilder lpBuffer, 
                                                   Int32 nSize, 
                                                   IntPtr Arguments);
-        private const UInt32	FORMAT_MESSAGE_FROM_SYSTEM = (UInt32)0x00001000;
-        private const UInt32	FORMAT_MESSAGE_IGNORE_INSERTS = (UInt32)0x00000200;
+        private const UInt32	FORMAT_MESSAGE_FROM_SYSTEM = 0x00001000;
+        private const UInt32	FORMAT_MESSAGE_IGNORE_INSERTS = 0x00000200;
 
         /// <summary>
         /// Looks up the system text for a Windows error code in the default language. Longer texts

@@ -687,9 +687,9 @@ namespace PanelCommon
             RegistryKey reg_key = null;
             StringBuilder path = new StringBuilder();
 
-            // 2 is the floor for the result and is also what the caller gets when the read fails,
-            // because log_level is assigned before the try block.
-            log_level = 2;
+            // QUIET is the floor for the result and is also what the caller gets when the read
+            // fails, because log_level is assigned before the try block.
+            log_level = LogReport.QUIET;
             try
             {
                 path.AppendFormat(@"{0}\{1}", key_service, subkey_log);
@@ -697,11 +697,11 @@ namespace PanelCommon
                 int eventlog_level, logfile_level, logview_level;
                 // Each level is read as a boxed int, so a stored value that is not a DWORD throws
                 // InvalidCastException and the method returns false. A missing value counts as 0.
-                // The result is the largest of 2 and the three levels, e.g. levels 1, 4 and 3 give
-                // 4.
-                if (log_level < (eventlog_level = (int)reg_key.GetValue(context_eventlog_level, (int)0))) log_level = eventlog_level;
-                if (log_level < (logfile_level = (int)reg_key.GetValue(context_logfile_level, (int)0))) log_level = logfile_level;
-                if (log_level < (logview_level = (int)reg_key.GetValue(context_logview_level, (int)0))) log_level = logview_level;
+                // The result is the largest of QUIET and the three levels, e.g. levels 1, 4 and 3
+                // give 4.
+                if (log_level < (eventlog_level = (int)reg_key.GetValue(context_eventlog_level, 0))) log_level = eventlog_level;
+                if (log_level < (logfile_level = (int)reg_key.GetValue(context_logfile_level, 0))) log_level = logfile_level;
+                if (log_level < (logview_level = (int)reg_key.GetValue(context_logview_level, 0))) log_level = logview_level;
             }
             catch
             {
@@ -963,7 +963,7 @@ namespace PanelCommon
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // Any nonzero stored number means media is present. A missing value or key gives
                 // false.
-                media_presence = Convert.ToInt32(reg_key.GetValue(context_media_presence)) == 0 ? false : true;
+                media_presence = Convert.ToInt32(reg_key.GetValue(context_media_presence)) != 0;
             }
             catch (NullReferenceException)
             {
@@ -1040,7 +1040,7 @@ namespace PanelCommon
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // Here ToString is called on the value, so a missing FormatExe value also throws
                 // NullReferenceException and returns "", the same as a missing key.
-                exe = (string)reg_key.GetValue(context_format_exe).ToString();
+                exe = reg_key.GetValue(context_format_exe).ToString();
             }
             catch (NullReferenceException)
             {
@@ -1076,7 +1076,7 @@ namespace PanelCommon
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // A missing value and a missing key both end in "" through the
                 // NullReferenceException branch.
-                exe = (string)reg_key.GetValue(context_check_exe).ToString();
+                exe = reg_key.GetValue(context_check_exe).ToString();
             }
             catch (NullReferenceException)
             {
@@ -1111,7 +1111,7 @@ namespace PanelCommon
                 path.AppendFormat(@"{0}\{1}", key_application, subkey_panel);
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // A missing CheckPanel value ends in "" the same way as a missing Panels key.
-                exe = (string)reg_key.GetValue(context_check_panel).ToString();
+                exe = reg_key.GetValue(context_check_panel).ToString();
             }
             catch (NullReferenceException)
             {
@@ -1146,7 +1146,7 @@ namespace PanelCommon
                 path.AppendFormat(@"{0}\{1}", key_application, subkey_panel);
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // A missing value or a missing key gives "".
-                exe = (string)reg_key.GetValue(context_rollback_panel).ToString();
+                exe = reg_key.GetValue(context_rollback_panel).ToString();
             }
             catch (NullReferenceException)
             {
@@ -1181,7 +1181,7 @@ namespace PanelCommon
                 path.AppendFormat(@"{0}\{1}", key_application, subkey_panel);
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // A missing value or a missing key gives "".
-                exe = (string)reg_key.GetValue(context_version_panel).ToString();
+                exe = reg_key.GetValue(context_version_panel).ToString();
             }
             catch (NullReferenceException)
             {
@@ -1216,7 +1216,7 @@ namespace PanelCommon
                 path.AppendFormat(@"{0}\{1}", key_application, subkey_panel);
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // A missing value or a missing key gives "".
-                exe = (string)reg_key.GetValue(context_load_panel).ToString();
+                exe = reg_key.GetValue(context_load_panel).ToString();
             }
             catch (NullReferenceException)
             {
@@ -1252,7 +1252,7 @@ namespace PanelCommon
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // A missing InfoCenter value or Panels key gives "". Failures are logged with the
                 // VersionPanel messages.
-                exe = (string)reg_key.GetValue(context_info_center).ToString();
+                exe = reg_key.GetValue(context_info_center).ToString();
             }
             catch (NullReferenceException)
             {
@@ -1326,7 +1326,7 @@ namespace PanelCommon
                 // missing key makes reg_key null, so GetValue throws NullReferenceException and
                 // exe stays "".
                 reg_key = Registry.ClassesRoot.OpenSubKey(key_default_browser);
-                exe = (string)reg_key.GetValue("").ToString();
+                exe = reg_key.GetValue("").ToString();
             }
             catch (NullReferenceException)
             {
@@ -1548,7 +1548,7 @@ namespace PanelCommon
         {
             RegistryKey reg_key = null;
             StringBuilder path = new StringBuilder();
-            string version = "";
+            string license = "";
 
             try
             {
@@ -1556,7 +1556,7 @@ namespace PanelCommon
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // A missing value returns null and a missing key returns "". Failures are logged
                 // with the FormatVersion messages.
-                version = (string)reg_key.GetValue(context_license);
+                license = (string)reg_key.GetValue(context_license);
             }
             catch (NullReferenceException)
             {
@@ -1573,7 +1573,7 @@ namespace PanelCommon
                     reg_key.Close();
                 }
             }
-            return version;
+            return license;
         }
 
 
@@ -1585,7 +1585,7 @@ namespace PanelCommon
         {
             RegistryKey reg_key = null;
             StringBuilder path = new StringBuilder();
-            string version = "";
+            string name = "";
 
             try
             {
@@ -1593,7 +1593,7 @@ namespace PanelCommon
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // Reads from the Product key, not the Version key. A missing value returns null, a
                 // missing key returns "", and failures are logged with the FormatVersion messages.
-                version = (string)reg_key.GetValue(context_name);
+                name = (string)reg_key.GetValue(context_name);
             }
             catch (NullReferenceException)
             {
@@ -1610,7 +1610,7 @@ namespace PanelCommon
                     reg_key.Close();
                 }
             }
-            return version;
+            return name;
         }
 
         /// <summary>
@@ -1621,14 +1621,14 @@ namespace PanelCommon
         {
             RegistryKey reg_key = null;
             StringBuilder path = new StringBuilder();
-            string version = "";
+            string copyright = "";
 
             try
             {
                 path.AppendFormat(@"{0}\{1}", key_application, subkey_product);
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // A missing value returns null and a missing key returns "".
-                version = (string)reg_key.GetValue(context_copyright);
+                copyright = (string)reg_key.GetValue(context_copyright);
             }
             catch (NullReferenceException)
             {
@@ -1645,7 +1645,7 @@ namespace PanelCommon
                     reg_key.Close();
                 }
             }
-            return version;
+            return copyright;
         }
         #endregion
     }

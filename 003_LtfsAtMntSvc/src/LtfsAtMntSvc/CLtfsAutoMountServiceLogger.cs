@@ -18,10 +18,9 @@ namespace LtfsAtMntSvc
         {
             // This always succeeds. It names the registry key and value that this component's log
             // settings are kept under.
-            var flgResult = true;
             strKeyName = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\LtfsMgr\Log";
             strValueName = "LogAtMntSvc";
-            return flgResult;
+            return true;
         }
     }//end class: CLtfsAutoMountServiceLogger
 }//end namespace: LtfsAtMntSvc
