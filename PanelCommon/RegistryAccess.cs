@@ -1548,7 +1548,7 @@ namespace PanelCommon
         {
             RegistryKey reg_key = null;
             StringBuilder path = new StringBuilder();
-            string license = "";
+            string version = "";
 
             try
             {
@@ -1556,7 +1556,7 @@ namespace PanelCommon
                 reg_key = Registry.LocalMachine.OpenSubKey(path.ToString());
                 // A missing value returns null and a missing key returns "". Failures are logged
                 // with the FormatVersion messages.
-                license = (string)reg_key.GetValue(context_license);
+                version = (string)reg_key.GetValue(context_license);
             }
             catch (NullReferenceException)
             {
@@ -1573,7 +1573,7 @@ namespace PanelCommon
                     reg_key.Close();
                 }
             }
-            return license;
+            return version;
         }
 
 
